@@ -96,6 +96,7 @@ public class GoogleAdsController : MonoBehaviour
 
 	public void CancelInterstitial() 
 	{
+		cancelNextInterstitial = true;
 	}
 
 	private void OnApplicationQuit() 

@@ -111,8 +111,8 @@ public class IntroOBBController : MonoBehaviour {
 					//Call check panel
 					panelManager.SwitchToPanel(checkView);
 					// Relies on the fourth Text under the panel being the message field.
-					checkView.GetComponentsInChildren<Text>()[3].text = "External storage not available. Please contact support.";
-					checkView.GetComponentInChildren<Button>().gameObject.SetActive(false);
+					checkView.GetComponentsInChildren<Text>(true)[3].text = "External storage not available. Please contact support.";
+					checkView.GetComponentInChildren<Button>(true).gameObject.SetActive(false);
 					return;
 				}
 

@@ -6,8 +6,15 @@ public static class GooglePlayDownloader
 {
     const string MainFileName = "main.obb";
 
+    /// <summary>Host-facing: false means external storage cannot be used, so there is no expansion path.</summary>
+    public static bool StorageAvailable = true;
+
     public static string GetExpansionFilePath()
     {
+        if (!StorageAvailable)
+        {
+            return null;
+        }
         string path = Path.Combine(Application.persistentDataPath, "obb");
         Directory.CreateDirectory(path);
         return path;

@@ -1,4 +1,6 @@
-// Stand-in for the Poly2Tri triangulation library's sweep (plain: the context keeps what it is given; no triangles are made)
+// Stand-in for the Poly2Tri triangulation library's sweep (plain: the context keeps what it is given; the sweep notes the shapes it gets; no triangles are made)
+using System.Collections.Generic;
+
 namespace Poly2Tri
 {
     public enum TriangulationAlgorithm
@@ -26,8 +28,12 @@ namespace Poly2Tri
 
     public static class DTSweep
     {
+        /// <summary>Host-facing: every shape swept, in order.</summary>
+        public static readonly List<ITriangulatable> Swept = new List<ITriangulatable>();
+
         public static void Triangulate(DTSweepContext tcx)
         {
+            Swept.Add(tcx.Triangulatable);
         }
     }
 }

@@ -10,9 +10,10 @@ namespace UnityEngine {
 		string objectName;
 		internal bool destroyed;
 
+		// A component's name is its GameObject's, as in the engine.
 		public string name {
-			get { return objectName; }
-			set { objectName = value; }
+			get { Component c = this as Component; return c != null && (object)c.gameObject != null ? c.gameObject.name : objectName; }
+			set { Component c = this as Component; if (c != null && (object)c.gameObject != null) c.gameObject.name = value; else objectName = value; }
 		}
 
 		internal Object MemberwiseCopy () { return (Object)MemberwiseClone(); }

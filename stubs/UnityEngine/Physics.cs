@@ -75,7 +75,8 @@ namespace UnityEngine {
 		}
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		internal virtual bool Hit (Ray ray, out float distance) { return bounds.IntersectRay(ray, out distance); }
+		// A ray that starts inside a collider does not detect it, as in the engine.
+		internal virtual bool Hit (Ray ray, out float distance) { distance = 0; return !bounds.Contains(ray.origin) && bounds.IntersectRay(ray, out distance); }
 	}
 	public class BoxCollider : Collider {
 		public Vector3 center, size = Vector3.one;
@@ -90,7 +91,7 @@ namespace UnityEngine {
 			Vector3 oc = ray.origin - transform.TransformPoint(center);
 			float r = WorldRadius, b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r;
 			distance = 0;
-			if (c <= 0) return true;
+			if (c <= 0) return false;
 			float disc = b * b - c;
 			if (b > 0 || disc < 0) return false;
 			distance = -b - Mathf.Sqrt(disc);
