@@ -1,16 +1,12 @@
 // Engine stand-in: legacy Animation (a played clip is playing for its length) and Animator (its
 // triggers, bools and played states kept readable). Nothing moves.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public class AnimationClip : Object {
 		public float length;
-		public bool legacy = true;
-		public WrapMode wrapMode;
 		public AnimationClip () { }
 		/// <summary>Host-facing: a clip of the given name and length in seconds.</summary>
 		public AnimationClip (string name, float length) { this.name = name; this.length = length; }
@@ -25,7 +21,7 @@ namespace UnityEngine {
 		internal bool Playing { get { return Time.time < endsAt; } }
 	}
 
-	public class Animation : Behaviour, IEnumerable {
+	public class Animation : Behaviour {
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		readonly List<AnimationState> states = new List<AnimationState>();
@@ -35,7 +31,6 @@ namespace UnityEngine {
 			if (playAutomatically && clip != null) Play();
 		}
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
-		public IEnumerator GetEnumerator () { return states.ToArray().GetEnumerator(); }
 		public void AddClip (AnimationClip newClip, string newName) {
 			RemoveClip(newName);
 			states.Add(new AnimationState { name = newName, clip = newClip });
@@ -66,7 +61,6 @@ namespace UnityEngine {
 		public readonly Dictionary<string, bool> Bools = new Dictionary<string, bool>();
 		public readonly List<string> PlayedStates = new List<string>();
 		public void SetTrigger (string name) { Triggers.Add(name); }
-		public void ResetTrigger (string name) { Triggers.Remove(name); }
 		public void SetBool (string name, bool value) { Bools[name] = value; }
 		public bool GetBool (string name) { bool v; return Bools.TryGetValue(name, out v) && v; }
 		public void Play (string stateName) { PlayedStates.Add(stateName); }

@@ -14,7 +14,7 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float volume = 1, pitch = 1, time;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop, playOnAwake = true;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		float endsAt = float.MinValue;
 		/// <summary>Every clip this source played, PlayOneShot included, for the host to read.</summary>
@@ -31,10 +31,6 @@ namespace UnityEngine {
 		public void Pause () { Stop(); }
 		public void PlayOneShot (AudioClip oneShot) { PlayOneShot(oneShot, 1); }
 		public void PlayOneShot (AudioClip oneShot, float volumeScale) { if (oneShot != null) Played.Add(oneShot); }
-	}
-	public class AudioListener : Behaviour {
-		public static float volume = 1;
-		public static bool pause;
 	}
 }
 

@@ -5,14 +5,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	public class GUIStyleState { public Color textColor; }
 	public class GUIStyle {
 		public TextAnchor alignment;
 		public int fontSize;
-		public FontStyle fontStyle;
-		public bool wordWrap;
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState();
 		public GUIStyle () { }
 		public GUIStyle (string styleName) { }
@@ -27,7 +24,6 @@ namespace UnityEngine {
 		public static Vector2 BeginScrollView (Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
 		public static void EndScrollView () { }
 		public static void Box (Rect position, string text, GUIStyle style) { }
-		public static void Label (Rect position, string text) { }
 		public static bool Button (Rect position, string text) { return clicks.Remove(text); }
 		public static bool Button (Rect position, string text, GUIStyle style) { return clicks.Remove(text); }
 	}
@@ -36,11 +32,9 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : PropertyAttribute { public HeaderAttribute (string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : PropertyAttribute { public RangeAttribute (float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : PropertyAttribute { public TooltipAttribute (string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Field, Inherited = true)] public abstract class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent (Type type) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu (string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu (string itemName) { } }
 }

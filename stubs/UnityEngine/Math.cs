@@ -44,7 +44,6 @@ namespace UnityEngine {
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public void Normalize () { this = normalized; }
 		public void Set (float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 operator + (Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator - (Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -58,7 +57,6 @@ namespace UnityEngine {
 		public static Vector3 Cross (Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static float Distance (Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Scale (Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Normalize (Vector3 v) { return v.normalized; }
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 ClampMagnitude (Vector3 v, float max) { return v.magnitude > max ? v.normalized * max : v; }
 		public static Vector3 MoveTowards (Vector3 current, Vector3 target, float maxDelta) {
@@ -70,16 +68,9 @@ namespace UnityEngine {
 			float d = a.magnitude * b.magnitude;
 			return d < 1e-10f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
 		}
-		public static Vector3 Project (Vector3 v, Vector3 n) { float s = Dot(n, n); return s < 1e-10f ? zero : n * (Dot(v, n) / s); }
-		public static Vector3 ProjectOnPlane (Vector3 v, Vector3 n) { return v - Project(v, n); }
 		public override bool Equals (object o) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode () { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
 		public override string ToString () { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
-	}
-
-	public struct Vector4 {
-		public float x, y, z, w;
-		public Vector4 (float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 
 	public struct Quaternion {
@@ -97,24 +88,6 @@ namespace UnityEngine {
 			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
 		}
 		public static Quaternion Euler (Vector3 e) { return Euler(e.x, e.y, e.z); }
-		public Vector3 eulerAngles {
-			get {
-				Vector3 f = this * Vector3.forward, u = this * Vector3.up;
-				float ex = (float)Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * Mathf.Rad2Deg;
-				float ey, ez;
-				if (Math.Abs(f.y) < 0.9999f) {
-					ey = (float)Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-					Vector3 r = this * Vector3.right;
-					ez = (float)Math.Atan2(r.y, u.y) * Mathf.Rad2Deg;
-				} else {
-					Vector3 r = this * Vector3.right;
-					ey = (float)Math.Atan2(-r.z, r.x) * Mathf.Rad2Deg;
-					ez = 0;
-				}
-				return new Vector3(Mathf.Repeat(ex, 360), Mathf.Repeat(ey, 360), Mathf.Repeat(ez, 360));
-			}
-			set { this = Euler(value); }
-		}
 		public static Quaternion operator * (Quaternion a, Quaternion b) {
 			return new Quaternion(
 				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -130,10 +103,10 @@ namespace UnityEngine {
 		public static bool operator == (Quaternion a, Quaternion b) { return Math.Abs(Dot(a, b)) > 0.999999f; }
 		public static bool operator != (Quaternion a, Quaternion b) { return !(a == b); }
 		public static float Dot (Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static Quaternion Inverse (Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public static float Angle (Quaternion a, Quaternion b) {
 			return (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2 * Mathf.Rad2Deg;
 		}
+		public static Quaternion Inverse (Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		Quaternion Normalized () {
 			float m = (float)Math.Sqrt(Dot(this, this));
 			return m < 1e-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
@@ -151,10 +124,6 @@ namespace UnityEngine {
 			double th = Math.Acos(d), s = Math.Sin(th);
 			float wa = (float)(Math.Sin((1 - t) * th) / s), wb = (float)(Math.Sin(t * th) / s);
 			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-		}
-		public static Quaternion RotateTowards (Quaternion from, Quaternion to, float maxDegrees) {
-			float angle = Angle(from, to);
-			return angle < 1e-4f ? to : Slerp(from, to, Math.Min(1f, maxDegrees / angle));
 		}
 		public static Quaternion FromToRotation (Vector3 from, Vector3 to) {
 			from = from.normalized; to = to.normalized;
@@ -206,10 +175,8 @@ namespace UnityEngine {
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-		public static Color grey { get { return gray; } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
-		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public static Color yellow { get { return new Color(1, 0.92f, 0.016f, 1); } }
 		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color Lerp (Color x, Color y, float t) {
@@ -272,35 +239,22 @@ namespace UnityEngine {
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float Epsilon = float.Epsilon;
 		public static float Abs (float f) { return Math.Abs(f); }
 		public static int Abs (int i) { return Math.Abs(i); }
 		public static float Min (float a, float b) { return a < b ? a : b; }
 		public static float Max (float a, float b) { return a > b ? a : b; }
-		public static int Min (int a, int b) { return a < b ? a : b; }
 		public static int Max (int a, int b) { return a > b ? a : b; }
 		public static float Clamp (float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static int Clamp (int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01 (float v) { return Clamp(v, 0, 1); }
 		public static float Lerp (float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp (float a, float b, float v) { return a == b ? 0 : Clamp01((v - a) / (b - a)); }
 		public static float MoveTowards (float c, float t, float d) { return Math.Abs(t - c) <= d ? t : c + Math.Sign(t - c) * d; }
 		public static float Repeat (float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0, length); }
 		public static float PingPong (float t, float length) { t = Repeat(t, length * 2); return length - Math.Abs(t - length); }
 		public static int RoundToInt (float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt (float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt (float f) { return (int)Math.Ceiling(f); }
-		public static float Round (float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-		public static float Floor (float f) { return (float)Math.Floor(f); }
-		public static float Ceil (float f) { return (float)Math.Ceiling(f); }
 		public static float Sqrt (float f) { return (float)Math.Sqrt(f); }
-		public static float Sign (float f) { return f >= 0 ? 1 : -1; }
-		public static float Sin (float f) { return (float)Math.Sin(f); }
-		public static float Cos (float f) { return (float)Math.Cos(f); }
 		public static float Tan (float f) { return (float)Math.Tan(f); }
-		public static float Atan2 (float y, float x) { return (float)Math.Atan2(y, x); }
-		public static float Pow (float f, float p) { return (float)Math.Pow(f, p); }
-		public static bool Approximately (float a, float b) { return Math.Abs(a - b) < 1e-6f * Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b))); }
 	}
 
 	public static class Random {

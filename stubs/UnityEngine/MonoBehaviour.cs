@@ -10,7 +10,6 @@ namespace UnityEngine {
 			coroutines.Clear();
 			base.Attach(go);
 		}
-		public bool useGUILayout { get; set; }
 
 		public void Invoke (string method, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Invocation { target = this, method = method, due = Time.time + time, rate = -1 }); }
 		public void InvokeRepeating (string method, float time, float rate) {
@@ -18,8 +17,6 @@ namespace UnityEngine {
 		}
 		public void CancelInvoke () { PlayerLoop.invokes.RemoveAll(i => i.target == this); }
 		public void CancelInvoke (string method) { PlayerLoop.invokes.RemoveAll(i => i.target == this && i.method == method); }
-		public bool IsInvoking (string method) { return PlayerLoop.invokes.Exists(i => i.target == this && i.method == method); }
-		public bool IsInvoking () { return PlayerLoop.invokes.Exists(i => i.target == this); }
 
 		public Coroutine StartCoroutine (IEnumerator routine) {
 			Coroutine c = new Coroutine(this, routine);
@@ -31,12 +28,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine (string method, object value) {
 			return StartCoroutine((IEnumerator)PlayerLoop.Invoke(this, method, value));
 		}
-		public void StopCoroutine (Coroutine routine) { if (routine != null) routine.Stop(); }
-		public void StopCoroutine (IEnumerator routine) { coroutines.FindAll(c => c.Runs(routine)).ForEach(c => c.Stop()); }
-		public void StopCoroutine (string method) { coroutines.FindAll(c => c.method == method).ForEach(c => c.Stop()); }
-		public void StopAllCoroutines () { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
 
-		public static void print (object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -49,7 +41,6 @@ namespace UnityEngine {
 		public WaitForSecondsRealtime (float time) { seconds = time; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction {
 		readonly MonoBehaviour owner;

@@ -17,7 +17,6 @@ namespace UnityEngine {
 		}
 
 		internal Object MemberwiseCopy () { return (Object)MemberwiseClone(); }
-		public int GetInstanceID () { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString () { return name + " (" + GetType().Name + ")"; }
 
 		static bool Alive (Object o) { return (object)o != null && !o.destroyed; }
@@ -28,13 +27,12 @@ namespace UnityEngine {
 		}
 		public static bool operator != (Object a, Object b) { return !(a == b); }
 		public override bool Equals (object o) { return o is Object ? this == (Object)o : o == null && !Alive(this); }
-		public override int GetHashCode () { return GetInstanceID(); }
+		public override int GetHashCode () { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
 		public static void Destroy (Object obj) { Destroy(obj, 0); }
 		public static void Destroy (Object obj, float t) {
 			if ((object)obj != null) PlayerLoop.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate (Object obj) { if ((object)obj != null) PlayerLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad (Object obj) {
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
 			if (go) go.transform.root.gameObject.persistent = true;
@@ -116,6 +114,4 @@ namespace UnityEngine {
 			}
 		}
 	}
-
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
 }

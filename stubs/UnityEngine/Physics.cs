@@ -9,8 +9,8 @@ namespace UnityEngine {
 
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
-		public bool isKinematic, useGravity = true, freezeRotation, detectCollisions = true;
+		public float mass = 1, maxAngularVelocity = 7;
+		public bool isKinematic, freezeRotation;
 		public RigidbodyConstraints constraints;
 		bool sleeping;
 
@@ -40,8 +40,6 @@ namespace UnityEngine {
 		public bool IsSleeping () { return sleeping; }
 		public void Sleep () { sleeping = true; velocity = angularVelocity = Vector3.zero; }
 		public void WakeUp () { sleeping = false; }
-		public void MovePosition (Vector3 p) { transform.position = p; }
-		public void MoveRotation (Quaternion r) { transform.rotation = r; }
 
 		internal void Move (float dt) {
 			if (isKinematic || sleeping) return;
@@ -52,7 +50,6 @@ namespace UnityEngine {
 	}
 
 	public class PhysicMaterial : Object {
-		public float bounciness, dynamicFriction, staticFriction;
 		public PhysicMaterial () { }
 		public PhysicMaterial (string name) { this.name = name; }
 	}
@@ -98,14 +95,11 @@ namespace UnityEngine {
 			return true;
 		}
 	}
-	public class MeshCollider : Collider {
-		public bool convex;
-	}
+	public class MeshCollider : Collider { }
 
 	public struct ContactPoint {
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
-		public ContactPoint (Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; thisCollider = otherCollider = null; }
+		public ContactPoint (Vector3 point, Vector3 normal) { this.point = point; this.normal = normal; }
 	}
 
 	/// <summary>Built by the host and sent with OnCollisionEnter/Stay/Exit.</summary>

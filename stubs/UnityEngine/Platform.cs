@@ -16,7 +16,7 @@ namespace UnityEngine {
 	}
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch {
-		public Vector2 position, deltaPosition;
+		public Vector2 position;
 		public TouchPhase phase;
 		public int fingerId;
 	}
@@ -27,7 +27,6 @@ namespace UnityEngine {
 		internal static List<Touch> touches = new List<Touch>();
 		internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 acceleration { get; internal set; }
-		public static Vector3 mousePosition { get; internal set; }
 		internal static void Reset () { Clear(); axes.Clear(); acceleration = Vector3.zero; }
 		internal static void Clear () { keysDown.Clear(); mouseDown.Clear(); touches.Clear(); }
 
@@ -75,8 +74,6 @@ namespace UnityEngine {
 		}
 		public static void Save () { System.IO.File.WriteAllLines(File, values.Select(kv => kv.Key + "\t" + kv.Value)); }
 		static void Set (string key, string value) { values[key] = value; Save(); }
-		public static bool HasKey (string key) { return values.ContainsKey(key); }
-		public static void DeleteKey (string key) { values.Remove(key); Save(); }
 		public static void DeleteAll () { values.Clear(); Save(); }
 		public static void SetInt (string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
 		public static void SetFloat (string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
@@ -124,7 +121,6 @@ namespace UnityEngine {
 		public static string EscapeURL (string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
 
 	public static class Debug {
 		static void Write (string kind, object message) {

@@ -70,11 +70,9 @@ namespace UnityEngine {
 		/// LateUpdate, OnGUI, end-of-frame waits, Destroys and a pending scene activation.</summary>
 		public static void Step (float delta) {
 			Time.frameCount++;
-			Time.unscaledDeltaTime = delta;
 			Time.deltaTime = delta * Time.timeScale;
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += delta;
-			Time.timeSinceLevelLoad += Time.deltaTime;
 
 			foreach (MonoBehaviour m in Behaviours())
 				if (m.awoken && !m.started && m.isActiveAndEnabled) { m.started = true; Call(m, "Start", null, false); }
@@ -118,7 +116,6 @@ namespace UnityEngine {
 			foreach (GameObject go in objects.ToArray())
 				if (go && go.transform.parent == null && !go.persistent) DestroyNow(go);
 			activeScene = name;
-			Time.timeSinceLevelLoad = 0;
 			if (SceneLoaded != null) SceneLoaded(name);
 		}
 
@@ -196,12 +193,11 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float time, deltaTime, unscaledDeltaTime, realtimeSinceStartup, timeSinceLevelLoad;
+		public static float time, deltaTime, realtimeSinceStartup;
 		public static float timeScale = 1, fixedDeltaTime = 0.02f;
 		public static int frameCount;
-		public static float unscaledTime { get { return realtimeSinceStartup; } }
 		internal static void Reset () {
-			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = timeSinceLevelLoad = 0;
+			time = deltaTime = realtimeSinceStartup = 0;
 			timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0;
 		}
 	}

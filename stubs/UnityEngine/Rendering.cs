@@ -4,9 +4,7 @@ using System.Linq;
 
 namespace UnityEngine {
 	public class Texture : Object { }
-	public class Texture2D : Texture { }
 	public class Sprite : Object { }
-	public class Shader : Object { }
 
 	public class Material : Object {
 		public Color color = Color.white;
@@ -20,7 +18,6 @@ namespace UnityEngine {
 			offsets = new Dictionary<string, Vector2>(source.offsets);
 		}
 		public void SetColor (string property, Color value) { if (property == "_Color") color = value; colors[property] = value; }
-		public Color GetColor (string property) { return property == "_Color" ? color : colors.TryGetValue(property, out Color c) ? c : Color.clear; }
 		public void SetTextureOffset (string property, Vector2 offset) { offsets[property] = offset; }
 		public Vector2 GetTextureOffset (string property) { return offsets.TryGetValue(property, out Vector2 o) ? o : Vector2.zero; }
 	}
@@ -51,7 +48,6 @@ namespace UnityEngine {
 		}
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
@@ -67,7 +63,6 @@ namespace UnityEngine {
 		public float farClipPlane = 100, nearClipPlane = 0.1f;
 	}
 	public class ReflectionProbe : Behaviour { }
-	public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
 
 	public class Camera : Behaviour {
 		public float fieldOfView = 60;

@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement {
 	public struct Scene {
 		public string name { get; internal set; }
 	}
-	public enum LoadSceneMode { Single, Additive }
 
 	public static class SceneManager {
 		public static Scene GetActiveScene () { return new Scene { name = PlayerLoop.activeScene }; }
@@ -32,10 +31,6 @@ namespace UnityEngine.SceneManagement {
 			}
 			Debug.Log("Loading scene " + sceneName);
 			return PlayerLoop.loading = new AsyncOperation { scene = sceneName };
-		}
-		public static void LoadScene (string sceneName) {
-			if (Application.CanStreamedLevelBeLoaded(sceneName)) PlayerLoop.LoadScene(sceneName);
-			else Debug.LogError("Scene '" + sceneName + "' is not in the build");
 		}
 	}
 }

@@ -1,11 +1,10 @@
 // Engine stand-in: Transform, the parent/child tree with local and world position, rotation and scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum Space { World, Self }
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
 		public Vector3 localPosition;
@@ -32,9 +31,6 @@ namespace UnityEngine {
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild (int index) { return children[index]; }
-		public int GetSiblingIndex () { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-		public void SetAsLastSibling () { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Add(this); } }
-		public bool IsChildOf (Transform p) { return this == p || (parentTransform != null && parentTransform.IsChildOf(p)); }
 		public Transform Find (string path) {
 			Transform t = this;
 			foreach (string part in path.Split('/')) {
@@ -43,7 +39,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public IEnumerator GetEnumerator () { return children.ToArray().GetEnumerator(); }
 
 		public Vector3 position {
 			get { return parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition); }
@@ -54,8 +49,6 @@ namespace UnityEngine {
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 		public Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
@@ -66,7 +59,6 @@ namespace UnityEngine {
 			return new Vector3(l.x / s.x, l.y / s.y, l.z / s.z);
 		}
 		public Vector3 TransformDirection (Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection (Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate (Vector3 d) { Translate(d, Space.Self); }
 		public void Translate (float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
@@ -83,12 +75,5 @@ namespace UnityEngine {
 			if (space == Space.Self) localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
 		}
-		public void RotateAround (Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt (Transform target) { LookAt(target.position); }
-		public void LookAt (Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
 	}
 }
