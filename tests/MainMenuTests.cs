@@ -457,6 +457,7 @@ public class MainMenuTests : MainMenuScene {
 	[Fact]
 	public void KeyPressUsesTheControllerAndAClickDropsIt () {
 		Boot();
+		save.saveData.worlds[1].unlocked = true;
 		Menu();
 		ScrollBarArrowNav nav = At(levelsView, 1).GetComponent<ScrollBarArrowNav>();
 		Assert.Equal(Navigation.Mode.None, menu.jumpyButton.navigation.mode);
@@ -465,6 +466,13 @@ public class MainMenuTests : MainMenuScene {
 		Assert.Same(menu.playButton.gameObject, EventSystem.current.currentSelectedGameObject);
 		Assert.Equal(Navigation.Mode.Automatic, menu.jumpyButton.navigation.mode);
 		Assert.True(nav.enabled);
+		// Play, as its button does: the worlds panel opens from PanelManager.Update with a world focused.
+		save.saveData.worlds[0].cutSceneShown = true;
+		menu.Play();
+		menu.GetComponent<ElementSelect>().SelectElement(At(worldsView, 1, 0, 0, 1).GetComponent<Button>());
+		PlayerLoop.Run(1f);
+		Assert.Same(At(worldsView, 1, 0, 0, 1), EventSystem.current.currentSelectedGameObject);
+		Assert.Equal(1f / 5 * 1.1f, At(worldsView, 1, 0).GetComponent<ScrollRect>().horizontalScrollbar.value, 4);
 		PlayerLoop.ClickMouse(0);
 		Step();
 		Assert.Null(EventSystem.current.currentSelectedGameObject);

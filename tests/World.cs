@@ -25,8 +25,10 @@ public abstract class World : IDisposable {
 		foreach (var kv in statics) kv.Key.SetValue(null, kv.Value);
 	}
 
+	/// <summary>Fails the test when the game logged an exception: no job here means to throw.</summary>
 	public void Dispose () {
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
+		Assert.DoesNotContain(PlayerLoop.Log, l => l.StartsWith("Exception: "));
 	}
 
 	/// <summary>A new inactive object, optionally under a parent; Activate switches the roots on.</summary>

@@ -66,7 +66,7 @@ namespace UnityEngine {
 			for (int i = 0, n = Mathf.CeilToInt(seconds / delta - 1e-4f); i < n; i++) Step(delta);
 		}
 
-		/// <summary>One frame: Start, FixedUpdate and rigidbody moves, Update, Invokes, coroutines,
+		/// <summary>One frame: Start, FixedUpdate and rigidbody moves, Update, Invokes, Start for those switched on, coroutines,
 		/// LateUpdate, OnGUI, end-of-frame waits, Destroys and a pending scene activation.</summary>
 		public static void Step (float delta) {
 			Time.frameCount++;
@@ -74,8 +74,7 @@ namespace UnityEngine {
 			Time.time += Time.deltaTime;
 			Time.realtimeSinceStartup += delta;
 
-			foreach (MonoBehaviour m in Behaviours())
-				if (m.awoken && !m.started && m.isActiveAndEnabled) { m.started = true; Call(m, "Start", null, false); }
+			StartNew();
 			if (Time.deltaTime > 0) {
 				Time.fixedDeltaTime = Time.deltaTime;
 				Each("FixedUpdate");
@@ -89,6 +88,7 @@ namespace UnityEngine {
 				if (i.rate < 0) invokes.Remove(i); else i.due += Math.Max(i.rate, 1e-4f);
 				Call(i.target, i.method, null, false);
 			}
+			StartNew();
 			Resume(false);
 			Each("LateUpdate");
 			Each("OnGUI");
@@ -99,6 +99,11 @@ namespace UnityEngine {
 			GUI.clicks.Clear();
 		}
 
+		// Start for the components not yet started: at the top of a frame, and for those switched on during it.
+		static void StartNew () {
+			foreach (MonoBehaviour m in Behaviours())
+				if (m.awoken && !m.started && m.isActiveAndEnabled) { m.started = true; Call(m, "Start", null, false); }
+		}
 		static void Resume (bool endOfFrame) {
 			foreach (MonoBehaviour m in Behaviours()) {
 				if (!m.gameObject.activeInHierarchy) continue;
