@@ -234,6 +234,7 @@ public class BallController : MonoBehaviour
         levelDone = false;
         finished = false;
         startTimer = false;
+        friendSaved = false;
 
         treasures = 0;
 
@@ -481,7 +482,7 @@ public class BallController : MonoBehaviour
     {
         Material m = GetComponent<Renderer>().material;
 
-        MeshRenderer[] renderers = brokenBall.GetComponentsInChildren<MeshRenderer>();
+        MeshRenderer[] renderers = brokenBall.GetComponentsInChildren<MeshRenderer>(true);
 
         foreach (MeshRenderer rend in renderers)
         {

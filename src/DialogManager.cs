@@ -25,4 +25,11 @@ public class DialogManager : MonoBehaviour {
 
         FindObjectOfType<PanelManager>().dialogShown = false;
     }
+
+    /// <summary>
+    /// Called by the exit dialog's quit button.
+    /// </summary>
+    public void ExitGame () {
+        Application.Quit();
+    }
 }

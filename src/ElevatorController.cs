@@ -93,12 +93,13 @@ public class ElevatorController : MonoBehaviour {
 
         if(activated)
         {
-            // Start waits activationDelay; switching off stops at once but an already pending
-            // StartMoving still fires.
+            // Start waits activationDelay; switching off stops at once and drops a pending
+            // StartMoving.
             Invoke("StartMoving", activationDelay);
         }
         else
         {
+            CancelInvoke("StartMoving");
             stop = true;
         }
     }

@@ -52,8 +52,7 @@ public class GoogleAdsController : MonoBehaviour
 		interstitial = new InterstitialAd(adUnitId);
 		interstitial.OnAdFailedToLoad += HandleAdFailedToLoad;
 		interstitial.OnAdLoaded += HandleAdLoaded;
-		// The closed handler destroys the ad but requests no new one, so after one showing nothing
-		// is loaded until RequestInterstitial is called again.
+		// The closed handler destroys the ad and requests the next one.
 		interstitial.OnAdClosed += HandleInterstitialClosed;
 		AdRequest request = new AdRequest.Builder ().AddTestDevice ("YOUR_TEST_DEVICE_ID").Build();
 		interstitial.LoadAd(request);
@@ -71,6 +70,7 @@ public class GoogleAdsController : MonoBehaviour
 			interstitial.Destroy ();
 		}
 		adLoaded = false;
+		RequestInterstitial ();
 	}
 
 	public void HandleAdLoaded(object sender, System.EventArgs args) 

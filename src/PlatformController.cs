@@ -90,6 +90,7 @@ public class PlatformController : MonoBehaviour
                 audioFX.Play();
             }
 
+            CancelInvoke("StartMoving");
             stop = true;
         }
     }

@@ -56,7 +56,7 @@ public class TempControllerChanger : MonoBehaviour {
                 // Before hiding a non-Jumpy scheme its "Jump" child is re-enabled, so the scheme
                 // is left with the button on for when it is shown with a Jumpy ball.
                 if(ballController.ballType != BallController.BallType.Jumpy) {
-                    foreach(Transform c in ballController.controls[i].GetComponentsInChildren<Transform>()) {
+                    foreach(Transform c in ballController.controls[i].GetComponentsInChildren<Transform>(true)) {
                         if(c.gameObject.name == "Jump") {
                             c.gameObject.SetActive(true);
                         }

@@ -247,13 +247,13 @@ public class VictoryPanelController : MonoBehaviour {
         }
         // starAnimsDone is shared by every PlayAnimation coroutine. The first one to get here
         // takes it from 0 to 1 and then also continues to the check below, so stars start
-        // animating only after the first panel animation. Later calls keep running AnimateStars
-        // while the counter stays 1.
+        // animating only after the first panel animation, and only once.
         if(starAnimsDone == 0) {
             starAnimsDone++;
             yield return null;
         }
         if(starAnimsDone == 1) {
+            starAnimsDone++;
             AnimateStars();
         }
     }
@@ -353,20 +353,20 @@ public class VictoryPanelController : MonoBehaviour {
 
     /// <summary>
     /// ballSelected is an index into ballMaterials. Skins are offset by 1, and gold balls come
-    /// after all the named skins at Length+2 to +4. If several unlocks happened, the last one set
-    /// wins.
+    /// after all the named skins at Length+2 to +4. The panels show in this order, so the last one
+    /// shown is the ball on screen.
     /// </summary>
     public void SetBall () {
-        if (ballUnlocked != -1) {
+        if (skinShown) {
             SaveController.saveController.saveData.ballSelected = ballUnlocked + 1;
         }
-        if (goldWhiteUnlocked) {
+        if (goldWhiteShown) {
             SaveController.saveController.saveData.ballSelected = UnlockableInfoData.unlockableData.ballNames.Length +2;
         }
-        if (goldRoseUnlocked) {
+        if (goldRoseShown) {
             SaveController.saveController.saveData.ballSelected = UnlockableInfoData.unlockableData.ballNames.Length + 3;
         }
-        if (goldYellowUnlocked) {
+        if (goldYellowShown) {
             SaveController.saveController.saveData.ballSelected = UnlockableInfoData.unlockableData.ballNames.Length + 4;
         }
         SaveController.saveController.Save();

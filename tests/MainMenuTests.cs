@@ -337,7 +337,7 @@ public class MainMenuTests : MainMenuScene {
 	}
 
 	[Fact]
-	public void BackKeyAtTheRootPanelOpensTheExitDialogAndFocusesIt () {
+	public void BackKeyAtTheRootPanelOpensTheExitDialogWhichQuits () {
 		Boot();
 		PlayerLoop.PressKey(KeyCode.Return);
 		Step();
@@ -350,6 +350,8 @@ public class MainMenuTests : MainMenuScene {
 		Assert.False(menu.playButton.interactable);
 		PlayerLoop.Run(1f);
 		Assert.Same(At(exitDialog, 0), EventSystem.current.currentSelectedGameObject);
+		exitDialog.GetComponent<DialogManager>().ExitGame();
+		Assert.True(Application.HasQuit);
 	}
 
 	// Job 11: panels and demo mode

@@ -23,7 +23,9 @@ public class MechanismTests : MechanismScene {
 		LaserController laser = Laser(new Vector3(30, 0, 0));
 		TeleportController a = Teleport(new Vector3(-10, 0, 0), false), b = Teleport(new Vector3(-20, 0, 0), true);
 		a.otherTeleport = Root(b); b.otherTeleport = Root(a);
-		ButtonController button = Button(true, false, door, Hatch(), spinner, Bouncer(), Accelerator(), Elevator(), Platform(),
+		ElevatorController elevator = Elevator();
+		PlatformController platform = Platform();
+		ButtonController button = Button(true, false, door, Hatch(), spinner, Bouncer(), Accelerator(), elevator, platform,
 			Piston<PusherController>(CrushingController.Mechanism.Pusher), Piston<SmasherController>(CrushingController.Mechanism.Smasher),
 			Part<SpikeFieldController>(3, 2), laser, a, b);
 		Activate(level);
@@ -50,6 +52,9 @@ public class MechanismTests : MechanismScene {
 		Lit(false, indicators);
 		Assert.True(door.transform.GetChild(1).GetComponent<Animation>().IsPlaying("door-2-close"));
 		Assert.False(laser.GetComponent<LineRenderer>().enabled || a.GetComponent<MeshRenderer>().enabled);
+		// Switched off before their start delay ran out, the lift and the platform stay put.
+		PlayerLoop.Run(2);
+		Assert.Equal(Vector3.zero, elevator.transform.position + platform.transform.position);
 		Clean();
 	}
 
@@ -361,8 +366,10 @@ public class MechanismTests : MechanismScene {
 
 	// Job 23 and its path: the scanner lets the friend go only while the friend is in and the player
 	// is not; SaveGame stores the rescue, and the next visit opens the cell and the scanner at once.
+	// A scan left unsaved in another level does not count here.
 	[Fact]
 	public void ScannerSavesTheFriendOnlyWithoutThePlayer () {
+		BallController.friendSaved = true;
 		LevelScene s = LevelScene.Build();
 		GameObject ball = s.ball.gameObject;
 		ScannerController scanner = Scanner(level.transform);

@@ -19,7 +19,7 @@ public class ServicesTests : World {
 	}
 
 	[Fact]
-	public void AdLoadsShowsOnceAndWaitsForTheNextRequest () {
+	public void AdLoadsShowsAndTheClosedAdRequestsTheNext () {
 		GoogleAdsController ads = BuildAds();
 		PlayerLoop.Run(0.5f);
 		ads.ShowInterstitial();
@@ -28,10 +28,7 @@ public class ServicesTests : World {
 		Assert.True(ads.adLoaded);
 		ads.ShowInterstitial();
 		Assert.Equal(1, Shows());
-		Assert.False(ads.adLoaded);
-		ads.ShowInterstitial();
-		Assert.Equal(1, Shows());
-		ads.RequestInterstitial();
+		Assert.True(ads.adLoaded);
 		ads.ShowInterstitial();
 		Assert.Equal(2, Shows());
 	}
@@ -146,6 +143,14 @@ public class ServicesTests : World {
 		Assert.Equal(8.75f, s.ball.ballSpeed, 3);
 		Assert.False(s.At("Panels/Game/Controls/Tilt/Jump").activeSelf);
 		Assert.Equal("Speedy (Instance)", s.ball.GetComponent<Renderer>().material.name);
+		Assert.All(s.ball.brokenBall.GetComponentsInChildren<MeshRenderer>(true), r => Assert.Equal("Speedy (Instance)", r.sharedMaterial.name));
+		// Tilt, left with the Speedy ball, shows its Jump button when it comes back round with a Jumpy one.
+		scheme.ChangeControlScheme();
+		SettingsData.ballType = BallController.BallType.Jumpy;
+		type.SetTestBall();
+		for (int i = 0; i < 5; i++) scheme.ChangeControlScheme();
+		Assert.Equal("Tilt", scheme.GetComponent<Text>().text);
+		Assert.True(s.At("Panels/Game/Controls/Tilt/Jump").activeSelf);
 	}
 
 	[Fact]

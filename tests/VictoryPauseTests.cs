@@ -62,20 +62,25 @@ public class VictoryPauseTests : World {
 		}
 	}
 
-	// Time and puzzle stars take 4 to 6, which unlocks world 2 besides the first skin. The world
-	// panel then goes to the world's intro or back to the standard panels.
+	// Time and puzzle stars take 4 to 6, which unlocks world 2 besides the first skin and, with the
+	// fourth time star, Gold Yellow; "use it" equips the ball on screen. The world panel then goes
+	// to the world's intro or back to the standard panels.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
 	public void WorldPanelFollowsTheBallPanel (bool goToWorld) {
 		LevelScene s = LevelScene.Boot("Level 1-1", false, "World 2 Intro");
 		s.save.saveData.starsCollected = 4;
+		s.save.saveData.starsForTimeCollected = 3;
 		Finish(s.Load(), puzzle: true);
 		PlayerLoop.Run(5.5f);
 		Assert.True(s.At(Victory + "Headers/Ball").activeSelf);
 		Assert.False(s.At(Victory + "Headers/World").activeSelf);
 		s.At<Button>(Victory + "Controls/Ball/Select").onClick.Invoke();
 		Assert.Equal(1, s.save.saveData.ballSelected);
+		PlayerLoop.Run(2f);
+		s.At<Button>(Victory + "Controls/Ball/Select").onClick.Invoke();
+		Assert.Equal(6, s.save.saveData.ballSelected);
 		PlayerLoop.Run(2f);
 		Assert.False(s.At(Victory + "Headers/Ball").activeSelf);
 		Assert.True(s.At(Victory + "Headers/World").activeSelf);
