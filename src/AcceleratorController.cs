@@ -205,6 +205,7 @@ public class AcceleratorController : MonoBehaviour {
 		}
 
 		if (collider.gameObject.tag.Equals ("Player")) {
+            r = collider.gameObject.GetComponent<Rigidbody>();
             // Gentle push while on the pad: force/2 below 30, force/10 otherwise. For example, 20
             // gives 10 and 40 gives 4.
             if (force < 30f) {
@@ -217,7 +218,7 @@ public class AcceleratorController : MonoBehaviour {
 
 	IEnumerator Downforce() {
 		if (downForceActive)
-			yield return null;
+			yield break;
 		downForceActive = true;
 		float time = Time.time;
 		do {

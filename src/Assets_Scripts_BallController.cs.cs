@@ -230,6 +230,7 @@ public class BallController : MonoBehaviour
         down = false;
         left = false;
         right = false;
+        jump = false;
         fail = false;
         levelDone = false;
         finished = false;

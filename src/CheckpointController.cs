@@ -18,7 +18,8 @@ public class CheckpointController : MonoBehaviour{
 
     void OnTriggerEnter(Collider col)
     {
-        // No check on tag, so any collider entering plays the effect and sets the checkpoint.
+        // No check on tag, so any collider entering plays the effect; only the ball sets the
+        // checkpoint.
         if(!ballController.finished)
         {
             checkpointAnimator.SetTrigger("Activate");
@@ -28,7 +29,7 @@ public class CheckpointController : MonoBehaviour{
 
     void OnTriggerExit(Collider col)
     {
-        if(!ballController.finished)
+        if(!ballController.finished && col.gameObject.tag.Equals("Player"))
         {
             checkpointAnimator.SetTrigger("Active");
             // Registers on exit rather than entry, so the ball counts as passed only once it

@@ -8,15 +8,13 @@ public class IntroAIPlayerRelease : MonoBehaviour
     private void OnTriggerEnter(Collider other)
     {
         // Counts only objects named exactly "Hedrie"; the hatch opens on the third pass, since the
-        // first two only raise the counter.
-        if (other.gameObject.name == "Hedrie")
+        // first two only raise the counter. Once disabled, later passes are ignored.
+        if (enabled && other.gameObject.name == "Hedrie")
         {
             if (passCounter > 1)
             {
                 hatchButton.activated = true;
                 hatchButton.Activated();
-                // Disabling the script does not stop trigger messages from arriving, so further
-                // passes still run this code.
                 this.enabled = false;
             }
             else

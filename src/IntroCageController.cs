@@ -194,8 +194,7 @@ public class IntroCageController : UnityEngine.MonoBehaviour
                 audioFX.Play();
 
                 collapse = false;
-                // A full retract stops the pusher; only ActivatePusher starts it again.
-                stopped = true;
+                // After the full retraction it waits extendDelay and then extends again.
                 startTime = UnityEngine.Time.time + extendDelay;
             }
         }

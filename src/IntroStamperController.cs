@@ -173,7 +173,7 @@ public class IntroStamperController : MonoBehaviour {
 		// Only the player stamp sets this rotation and holds the ball for two seconds; the 0 case
 		// never reaches here.
 		if(newLevel == 0.75f || newLevel == 0){
-			skin.gameObject.transform.localRotation = new Quaternion(270f, 0f, 0f, 0f);
+			skin.gameObject.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
 			Rigidbody pRigidbody = skin.gameObject.GetComponent<Rigidbody>();
 			pRigidbody.isKinematic = true;
 			StartCoroutine(Release(pRigidbody, 2f));

@@ -84,9 +84,9 @@ public class PanelManager : MonoBehaviour
             if (panel.activeInHierarchy)
             {
                 PlayAnimationClip(panel, false);
-                // Removes the first matching entry, not necessarily the last, if the same panel
+                // Pops the top entry, the one just taken as the target, even if the same panel
                 // was pushed more than once.
-                panelStack.Remove(targetPanel);
+                panelStack.RemoveAt(panelStack.Count - 1);
                 break;
             }
         }
@@ -128,7 +128,7 @@ public class PanelManager : MonoBehaviour
             if (panel.activeInHierarchy)
             {
                 PlayAnimationClip(panel, true);
-                panelStack.Remove(targetPanel);
+                panelStack.RemoveAt(panelStack.Count - 1);
                 altAnim = true;
                 break;
             }

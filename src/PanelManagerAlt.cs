@@ -84,7 +84,7 @@ public class PanelManagerAlt : MonoBehaviour
                 anim.Play();
 
                 previousPanel = panel;
-                panelStack.Remove(targetPanel);
+                panelStack.RemoveAt(panelStack.Count - 1);
                 break;
             }
         }

@@ -95,10 +95,10 @@ public class PauseGUIController : MonoBehaviour {
         sfxFade = transform.root.GetComponent<SFXFade>();
 
         //Fade volume: When a world starts and the stage gets playable.
-        if (key == PauseKeys.PauseGame)
+        if (key == PauseKeys.PauseGame && SettingsData.sound == 0)
         {
             // Only the pause button fades the world volume in, so a scene with several controllers
-            // fades in once when the stage becomes playable.
+            // fades in once when the stage becomes playable; a muted player stays muted.
             sfxFade.DoFadeIn(audioMixer);
         }
     }
@@ -398,10 +398,9 @@ public class PauseGUIController : MonoBehaviour {
                         // out the next level.
                         string current = SceneManager.GetActiveScene().name;
                         SettingsData.worldID = int.Parse(current.Split(' ')[1].Split('-')[0]) - 1;
-                        SettingsData.levelID = int.Parse(current.Split(' ')[1].Split('-')[1]) - 1;
-                        // The name is rebuilt from the same numbers it was parsed from, so it
-                        // reloads the current level. The fallback to MainMenu only applies when
-                        // the scene is not in the build.
+                        // As below, no "- 1" on the level, so levelID points to the next level.
+                        // The fallback to MainMenu applies when that scene is not in the build.
+                        SettingsData.levelID = int.Parse(current.Split(' ')[1].Split('-')[1]);
                         sceneName = "Level " + (SettingsData.worldID + 1) + "-" + (SettingsData.levelID + 1);
                         if (!Application.CanStreamedLevelBeLoaded(sceneName))
                         {

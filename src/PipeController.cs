@@ -24,7 +24,7 @@ public class PipeController : MonoBehaviour
         if (r != null)
         {
             r.AddForce(transform.right * -5);
-            move = false;
         }
+        move = false;
     }
 }

@@ -76,7 +76,7 @@ public class ScannerController : MonoBehaviour
 
     void PlayAnimation()
     {
-        if(playerIN)
+        if(playerIN || friendLeft)
             return;
 
         anim.Play("Scanner - Positive");

@@ -295,6 +295,9 @@ public class CutsceneTests : World {
 		Assert.Equal(3f, pusher.transform.GetChild(0).localScale.z, 2);
 		PlayerLoop.Run(4.2f);
 		Assert.Equal(0f, pusher.transform.position.z, 2);
+		// extendDelay later it extends again: the pusher loops.
+		PlayerLoop.Run(2.2f);
+		Assert.Equal(1f, pusher.transform.position.z, 2);
 	}
 
 	// A machine with its snap point at child `center` and its light (with a glow) right after it.

@@ -402,6 +402,33 @@ public class MainMenuTests : MainMenuScene {
 		Step(20);
 		Assert.True(a.activeSelf);
 		Assert.False(b.activeSelf);
+		RetracesTwoVisits(a, b, alt.SwitchToPanel, alt.BackToPreviousPanel);
+	}
+
+	// After A, B, A, B each back press returns to the panel visited before: B, then A.
+	[Fact]
+	public void PanelManagerBackRetracesAPanelVisitedTwice () {
+		GameObject holder = Make("Panels");
+		PanelManager pm = holder.AddComponent<PanelManager>();
+		pm.panelInTransition = panelIn; pm.panelOutTransition = panelOut;
+		pm.panelInAltTransition = altIn; pm.panelOutAltTransition = altOut;
+		GameObject a = Make("A", holder.transform), b = Make("B", holder.transform);
+		a.AddComponent<Animation>();
+		b.AddComponent<Animation>();
+		b.SetActive(false);
+		Activate(holder);
+		RetracesTwoVisits(a, b, pm.SwitchToPanel, pm.BackToPreviousPanel);
+		RetracesTwoVisits(a, b, pm.SwitchToPanelAlt, pm.BackToPreviousPanelAlt);
+	}
+
+	static void RetracesTwoVisits (GameObject a, GameObject b, System.Action<GameObject> go, System.Action back) {
+		foreach (GameObject target in new[] { b, a, b }) { go(target); Step(20); }
+		foreach (GameObject shown in new[] { b, a, b }) {
+			Assert.True(shown.activeSelf);
+			back();
+			Step(20);
+		}
+		Assert.True(a.activeSelf);
 	}
 
 	[Fact]

@@ -258,6 +258,21 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
+	// Switched on by its button while the ball already sits on it, the pad pushes the ball.
+	[Fact]
+	public void AcceleratorSwitchedOnUnderTheBallPushesIt () {
+		GameObject ball = Ball();
+		AcceleratorController pad = Accelerator();
+		ButtonController button = Button(true, false, pad);
+		Activate(level);
+		Step();
+		Send(pad, "OnTriggerEnter", ball);
+		Send(button, "OnTriggerEnter", ball);
+		Send(pad, "OnTriggerStay", ball);
+		Assert.True(ball.GetComponent<Rigidbody>().velocity.z > 0);
+		Clean();
+	}
+
 	// Job 22: a bouncer kicks the ball along its forward once per burst of contacts, a pipe pushes
 	// it along its -right 0.2 s after contact, and a no-bounce zone takes the ball's material while
 	// the ball is inside.

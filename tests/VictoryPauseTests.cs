@@ -127,6 +127,14 @@ public class VictoryPauseTests : World {
 	}
 
 	[Fact]
+	public void AMutedPlayerStartsTheLevelWithTheWorldSilent () {
+		PlayerPrefs.SetInt("Sound", -80);
+		LevelScene s = LevelScene.Build();
+		PlayerLoop.Run(1.1f);
+		Assert.Equal(-80f, Mixer(s, "WorldVol"));
+	}
+
+	[Fact]
 	public void LosingFocusAfterTheStartDelayOpensThePausePanel () {
 		LevelScene s = LevelScene.Build();
 		Step();
@@ -199,6 +207,24 @@ public class VictoryPauseTests : World {
 		Assert.True(s.ball.loadingView.activeSelf);
 		PlayerLoop.Run(1.2f);
 		Assert.Equal(next, SceneManager.GetActiveScene().name);
+	}
+
+	// A level started without a save takes the next level from its scene name.
+	[Fact]
+	public void NextLevelWithoutASaveLoadsTheLevelAfterTheScene () {
+		LevelScene s = LevelScene.Boot("Level 1-1", false, "Level 1-2");
+		SaveController.saveController = null;
+		s.Load();
+		// Such a level holds the test controls, which set the ball.
+		GameObject testBall = Make("Test Ball");
+		testBall.AddComponent<Text>();
+		testBall.AddComponent<TempControllerChanger>().tempControlType = TempControllerChanger.TempControlType.BallType;
+		Activate(testBall);
+		Finish(s);
+		PlayerLoop.Run(1.2f);
+		s.At<Button>(Victory + "Controls/Standard/Next Level").onClick.Invoke();
+		PlayerLoop.Run(1.2f);
+		Assert.Equal("Level 1-2", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
