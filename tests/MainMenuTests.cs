@@ -388,11 +388,8 @@ public class MainMenuTests : MainMenuScene {
 		PanelManagerAlt alt = holder.AddComponent<PanelManagerAlt>();
 		alt.panelInTransition = panelIn;
 		alt.panelOutTransition = panelOut;
-		GameObject a = Make("A", holder.transform), b = Make("B", holder.transform);
-		a.AddComponent<Animation>();
-		b.AddComponent<Animation>();
-		b.SetActive(false);
-		Activate(holder);
+		GameObject a, b;
+		TwoPanels(holder, out a, out b);
 		alt.SwitchToPanel(b);
 		Step(20);
 		Assert.False(a.activeSelf);
@@ -412,13 +409,20 @@ public class MainMenuTests : MainMenuScene {
 		PanelManager pm = holder.AddComponent<PanelManager>();
 		pm.panelInTransition = panelIn; pm.panelOutTransition = panelOut;
 		pm.panelInAltTransition = altIn; pm.panelOutAltTransition = altOut;
-		GameObject a = Make("A", holder.transform), b = Make("B", holder.transform);
+		GameObject a, b;
+		TwoPanels(holder, out a, out b);
+		RetracesTwoVisits(a, b, pm.SwitchToPanel, pm.BackToPreviousPanel);
+		RetracesTwoVisits(a, b, pm.SwitchToPanelAlt, pm.BackToPreviousPanelAlt);
+	}
+
+	/// <summary>Panels A (shown) and B (hidden) under the holder, which it switches on.</summary>
+	static void TwoPanels (GameObject holder, out GameObject a, out GameObject b) {
+		a = Make("A", holder.transform);
+		b = Make("B", holder.transform);
 		a.AddComponent<Animation>();
 		b.AddComponent<Animation>();
 		b.SetActive(false);
 		Activate(holder);
-		RetracesTwoVisits(a, b, pm.SwitchToPanel, pm.BackToPreviousPanel);
-		RetracesTwoVisits(a, b, pm.SwitchToPanelAlt, pm.BackToPreviousPanelAlt);
 	}
 
 	static void RetracesTwoVisits (GameObject a, GameObject b, System.Action<GameObject> go, System.Action back) {

@@ -109,14 +109,6 @@ public class ServicesTests : World {
 		Assert.Equal("", Get<string>(window, "windowText"));
 	}
 
-	static TempControllerChanger Changer (TempControllerChanger.TempControlType kind) {
-		GameObject go = Make("Test " + kind);
-		go.AddComponent<Text>();
-		go.AddComponent<TempControllerChanger>().tempControlType = kind;
-		Activate(go);
-		return go.GetComponent<TempControllerChanger>();
-	}
-
 	[Fact]
 	public void TestControlsSetTheChosenBallAndCycleSchemesAndBallTypes () {
 		LevelScene s = LevelScene.Build(control: 3);

@@ -216,10 +216,7 @@ public class VictoryPauseTests : World {
 		SaveController.saveController = null;
 		s.Load();
 		// Such a level holds the test controls, which set the ball.
-		GameObject testBall = Make("Test Ball");
-		testBall.AddComponent<Text>();
-		testBall.AddComponent<TempControllerChanger>().tempControlType = TempControllerChanger.TempControlType.BallType;
-		Activate(testBall);
+		Changer(TempControllerChanger.TempControlType.BallType);
 		Finish(s);
 		PlayerLoop.Run(1.2f);
 		s.At<Button>(Victory + "Controls/Standard/Next Level").onClick.Invoke();

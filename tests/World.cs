@@ -60,6 +60,15 @@ public abstract class World : IDisposable {
 		throw new ArgumentException("no field " + field + " on " + target.GetType());
 	}
 
+	/// <summary>A test control (job 30) on a Text, as a level started without a save holds it.</summary>
+	protected static TempControllerChanger Changer (TempControllerChanger.TempControlType kind) {
+		GameObject go = Make("Test " + kind);
+		go.AddComponent<UnityEngine.UI.Text>();
+		go.AddComponent<TempControllerChanger>().tempControlType = kind;
+		Activate(go);
+		return go.GetComponent<TempControllerChanger>();
+	}
+
 	protected static void Step (int frames = 1, float delta = 0.02f) {
 		for (int i = 0; i < frames; i++) PlayerLoop.Step(delta);
 	}
