@@ -1,5 +1,3 @@
-using UnityEngent = UnityEngine;
-
 /// <summary>
 /// Cage that disarms for the ball it lets go and arms for the other, then runs a pusher that
 /// extends and retracts in a loop.
@@ -36,11 +34,11 @@ public class IntroCageController : UnityEngine.MonoBehaviour
     private float startTime;
     private float journeyLength;
 
-    UnityEngent.Transform cylinder;
-    UnityEngent.Transform cylinderBase;
+    UnityEngine.Transform cylinder;
+    UnityEngine.Transform cylinderBase;
 
     bool started;
-    UnityEngent.AudioSource audioFX;
+    UnityEngine.AudioSource audioFX;
 
     private void Start()
     {
@@ -60,7 +58,7 @@ public class IntroCageController : UnityEngine.MonoBehaviour
         cylinder = pusher.transform.GetChild(0);
         cylinderBase = pusher.transform.parent.GetChild(1);
 
-        audioFX = pusher.GetComponent<UnityEngent.AudioSource>();
+        audioFX = pusher.GetComponent<UnityEngine.AudioSource>();
     }
 
     private void OnTriggerEnter(UnityEngine.Collider collider)
