@@ -12,7 +12,7 @@ public class AndroidDebugLogWindow : MonoBehaviour
 
     public bool debugIsOn = false;
 
-    public static AndroidDebugLogWindow adlw;
+    public static AndroidDebugLogWindow androidDebugLogWindow;
 
     /// <summary>
     /// Needs no instance because windowText is static. New messages go on top.
@@ -24,11 +24,11 @@ public class AndroidDebugLogWindow : MonoBehaviour
 
     void Awake()
     {
-        // Only the first instance survives scene loads. Later copies destroy themselves, so adlw
-        // keeps pointing at the kept one.
-        if (adlw == null)
+        // Only the first instance survives scene loads. Later copies destroy themselves, so
+        // androidDebugLogWindow keeps pointing at the kept one.
+        if (androidDebugLogWindow == null)
         {
-            adlw = this;
+            androidDebugLogWindow = this;
             DontDestroyOnLoad(this.gameObject);
         } else
         {

@@ -8,8 +8,8 @@ public class CrushingController : MonoBehaviour {
 
     public enum Mechanism { Pusher, Smasher }
     public Mechanism mechanism;
-    PusherController pc;
-    SmasherController sc;
+    PusherController pusher;
+    SmasherController smasher;
 
 
 	void Start () {
@@ -18,16 +18,17 @@ public class CrushingController : MonoBehaviour {
             case Mechanism.Pusher:
                 // Looks among the parent's children; the trap must sit under the same parent as
                 // this trigger.
-                pc = transform.parent.GetComponentInChildren<PusherController>();
+                pusher = transform.parent.GetComponentInChildren<PusherController>();
                 break;
             case Mechanism.Smasher:
-                sc = transform.parent.GetComponentInChildren<SmasherController>();
+                smasher = transform.parent.GetComponentInChildren<SmasherController>();
                 break;
         }
     }
 
     /// <summary>
-    /// pc or sc is null for the mechanism not chosen, so mechanism must not change after Start.
+    /// pusher or smasher is null for the mechanism not chosen, so mechanism must not change after
+    /// Start.
     /// </summary>
     void OnTriggerEnter(Collider collider)
     {
@@ -36,10 +37,10 @@ public class CrushingController : MonoBehaviour {
             switch (mechanism)
             {
                 case Mechanism.Pusher:
-                    pc.touchingBase = true;
+                    pusher.touchingBase = true;
                     break;
                 case Mechanism.Smasher:
-                    sc.touchingBase = true;
+                    smasher.touchingBase = true;
                     break;
             }
         }
@@ -52,10 +53,10 @@ public class CrushingController : MonoBehaviour {
             switch (mechanism)
             {
                 case Mechanism.Pusher:
-                    pc.touchingBase = false;
+                    pusher.touchingBase = false;
                     break;
                 case Mechanism.Smasher:
-                    sc.touchingBase = false;
+                    smasher.touchingBase = false;
                     break;
             }
         }

@@ -29,7 +29,7 @@ public class IntroCameraController : MonoBehaviour
     public Animator megaDoor;
     public ButtonController cutsceneDoors;
     bool volumeReset;
-    bool doorsOpenned;
+    bool doorsOpened;
     bool showControlPanel;
     public GameObject introStartView;
     public GameObject introCommandView;
@@ -64,7 +64,7 @@ public class IntroCameraController : MonoBehaviour
 
         if (isEnding)
         {
-            doorsOpenned = true;
+            doorsOpened = true;
         }
 
         if (isGameIntro)
@@ -133,7 +133,7 @@ public class IntroCameraController : MonoBehaviour
 
             if (Time.time > initialDelay)
             {
-                if (!doorsOpenned)
+                if (!doorsOpened)
                 {
                     if (isGameIntro)
                     {
@@ -145,7 +145,7 @@ public class IntroCameraController : MonoBehaviour
                         cutsceneDoors.Activated();
                     }
 
-                    doorsOpenned = true;
+                    doorsOpened = true;
                 }
 
                 if (isGameIntro)

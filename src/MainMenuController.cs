@@ -547,11 +547,11 @@ public class MainMenuController :MonoBehaviour {
 		SaveController.saveController.inGame = true;
 		// Scene name is built from the 0-based ids. For example, worldID 1 and levelID 4 give
 		// "Level 2-5". If that scene is not in the build, the main menu is loaded instead.
-		string nextLevelLeg = "Level " + (SettingsData.worldID + 1).ToString () + "-" + (SettingsData.levelID + 1).ToString ();
-		if (!Application.CanStreamedLevelBeLoaded (nextLevelLeg)) {
-			nextLevelLeg = "MainMenu";
+		string nextLevelName = "Level " + (SettingsData.worldID + 1).ToString () + "-" + (SettingsData.levelID + 1).ToString ();
+		if (!Application.CanStreamedLevelBeLoaded (nextLevelName)) {
+			nextLevelName = "MainMenu";
 		}
-		SceneManager.LoadSceneAsync (nextLevelLeg);
+		SceneManager.LoadSceneAsync (nextLevelName);
 	}
 
 	/// <summary>

@@ -191,26 +191,26 @@ public class PanelManager : MonoBehaviour
                 previousPanel = null;
                 targetPanel.SetActive(true);
 
-                Animation g = targetPanel.GetComponent<Animation>();
+                Animation newAnim = targetPanel.GetComponent<Animation>();
                 if (!altAnim)
                 {
-                    if (g.GetClipCount() > 0 && g.clip.name.Equals(panelInTransition.name))
+                    if (newAnim.GetClipCount() > 0 && newAnim.clip.name.Equals(panelInTransition.name))
                     {
-                        g.RemoveClip(panelInTransition);
+                        newAnim.RemoveClip(panelInTransition);
                     }
-                    g.clip = panelOutTransition;
-                    g.AddClip(panelOutTransition, panelOutTransition.name);
+                    newAnim.clip = panelOutTransition;
+                    newAnim.AddClip(panelOutTransition, panelOutTransition.name);
                 }
                 else
                 {
-                    if (g.GetClipCount() > 0 && g.clip.name.Equals(panelInAltTransition.name))
+                    if (newAnim.GetClipCount() > 0 && newAnim.clip.name.Equals(panelInAltTransition.name))
                     {
-                        g.RemoveClip(panelInAltTransition);
+                        newAnim.RemoveClip(panelInAltTransition);
                     }
-                    g.clip = panelOutAltTransition;
-                    g.AddClip(panelOutAltTransition, panelOutAltTransition.name);
+                    newAnim.clip = panelOutAltTransition;
+                    newAnim.AddClip(panelOutAltTransition, panelOutAltTransition.name);
                 }
-                g.Play();
+                newAnim.Play();
             }
         }
         else if (isMainMenu)

@@ -102,16 +102,16 @@ public class PanelManagerAlt : MonoBehaviour
             previousPanel = null;
             targetPanel.SetActive(true);
 
-            Animation g = targetPanel.GetComponent<Animation>();
+            Animation newAnim = targetPanel.GetComponent<Animation>();
             // Any existing clip count triggers removal of the in clip, so a target with no clips
             // simply gets the out clip added.
-            if (g.GetClipCount() > 0)
+            if (newAnim.GetClipCount() > 0)
             {
-                g.RemoveClip(panelInTransition);
+                newAnim.RemoveClip(panelInTransition);
             }
-            g.clip = panelOutTransition;
-            g.AddClip(panelOutTransition, panelOutTransition.name);
-            g.Play();
+            newAnim.clip = panelOutTransition;
+            newAnim.AddClip(panelOutTransition, panelOutTransition.name);
+            newAnim.Play();
         }
     }
 }

@@ -22,7 +22,7 @@ public class PauseGUIController : MonoBehaviour {
     /// <summary>
     /// Button or panel that has a Toggle component.
     /// </summary>
-    private Toggle t;
+    private Toggle toggle;
 
     /// <summary>
     /// Ball controller of the stage.
@@ -119,23 +119,23 @@ public class PauseGUIController : MonoBehaviour {
         //Music toggle definition
         if (key == PauseKeys.MusicOff)
         {
-            t = GetComponent<Toggle>();
+            toggle = GetComponent<Toggle>();
             if (SettingsData.music != 0)
             {
                 // Music and sound are stored as mixer decibels: 0 means on and -80 means silent.
                 // Any other value leaves the toggle off, because the toggle is only ever cleared
                 // here and never set.
-                t.isOn = false;
+                toggle.isOn = false;
             }
         }
 
         //Sound toggle definition
         if (key == PauseKeys.SoundOff)
         {
-            t = GetComponent<Toggle>();
+            toggle = GetComponent<Toggle>();
             if (SettingsData.sound != 0)
             {
-                t.isOn = false;
+                toggle.isOn = false;
             }
         }
 
@@ -272,7 +272,7 @@ public class PauseGUIController : MonoBehaviour {
 
             //Toggle music on and off.
             case PauseKeys.MusicOff:
-                if (t.isOn)
+                if (toggle.isOn)
                 {
                     SettingsData.music = 0;
                 }
@@ -286,7 +286,7 @@ public class PauseGUIController : MonoBehaviour {
 
             //Toggle sound on and off.
             case PauseKeys.SoundOff:
-                if (t.isOn)
+                if (toggle.isOn)
                 {
                     SettingsData.sound = 0;
                 }

@@ -72,11 +72,11 @@ public class SaveController : MonoBehaviour
         }
     }
 
-    public static void BroadcastAll(string fun, object msg) {
+    public static void BroadcastAll(string methodName, object msg) {
         GameObject[] gos = (GameObject[]) GameObject.FindObjectsOfType(typeof(GameObject));
         foreach (GameObject go in gos) {
             if (go && go.transform.parent == null) {
-                go.gameObject.BroadcastMessage(fun, msg, SendMessageOptions.DontRequireReceiver );
+                go.gameObject.BroadcastMessage(methodName, msg, SendMessageOptions.DontRequireReceiver );
             }                
         }
     }

@@ -12,7 +12,7 @@ public class TempControllerChanger : MonoBehaviour {
     Text testControlText;
 
     float initialSpeed = 6f;
-    float initalStrength = 10f;
+    float initialStrength = 10f;
 
     /// <summary>
     /// The player ball must carry the "Player" tag and a BallController, or this throws on load.
@@ -22,7 +22,7 @@ public class TempControllerChanger : MonoBehaviour {
         // The ball's own inspector values become the base for every type multiplier, so the field
         // defaults are only fallbacks.
         initialSpeed = ballController.ballSpeed;
-        initalStrength = ballController.minDamageToBreak;
+        initialStrength = ballController.minDamageToBreak;
         testControlText = GetComponent<Text>();
         switch (tempControlType) {
             case TempControlType.Control:
@@ -150,7 +150,7 @@ public class TempControllerChanger : MonoBehaviour {
         switch(ballController.ballType) {
             case BallController.BallType.Normal:
                 ballController.jumpEnabled = false;
-                ballController.minDamageToBreak = initalStrength;
+                ballController.minDamageToBreak = initialStrength;
                 ballController.ballSpeed = initialSpeed;
                 if(SaveController.saveController != null) {
                     ballController.GetComponent<Renderer>().material = SaveController.saveController.ballMaterials[SaveController.saveController.saveData.ballSelected];
@@ -162,14 +162,14 @@ public class TempControllerChanger : MonoBehaviour {
             case BallController.BallType.Armored:
                 ballController.jumpEnabled = false;
                 // The 1000x threshold makes the Armored ball practically unbreakable.
-                ballController.minDamageToBreak = initalStrength * 1000f;
+                ballController.minDamageToBreak = initialStrength * 1000f;
                 ballController.ballSpeed = initialSpeed / 1.25f;
                 Material m_Material1 = Resources.Load("Armored", typeof(Material)) as Material;
                 ballController.GetComponent<Renderer>().material = m_Material1;
                 break;
             case BallController.BallType.Jumpy:
                 ballController.jumpEnabled = true;
-                ballController.minDamageToBreak = initalStrength * 1.2f;
+                ballController.minDamageToBreak = initialStrength * 1.2f;
                 ballController.ballSpeed = initialSpeed;
                 // Jumpy needs the collider's half height for its ground check before jumping is
                 // used.
@@ -179,7 +179,7 @@ public class TempControllerChanger : MonoBehaviour {
                 break;
             case BallController.BallType.Speedy:
                 ballController.jumpEnabled = false;
-                ballController.minDamageToBreak = initalStrength * 1.2f;
+                ballController.minDamageToBreak = initialStrength * 1.2f;
                 ballController.ballSpeed = initialSpeed * 1.25f;
                 Material m_Material3 = Resources.Load("Speedy", typeof(Material)) as Material;
                 ballController.GetComponent<Renderer>().material = m_Material3;
