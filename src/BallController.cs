@@ -493,7 +493,7 @@ public class BallController : MonoBehaviour
 
     private void CreateFracturedBallBackup()
     {
-        brokenBallBackup = Instantiate(brokenBall, brokenBall.transform.position, brokenBall.transform.rotation) as GameObject;
+        brokenBallBackup = Instantiate(brokenBall, brokenBall.transform.position, brokenBall.transform.rotation);
         brokenBallBackup.SetActive(false);
     }
 
@@ -1181,9 +1181,7 @@ public class BallController : MonoBehaviour
         Color color = levelTime.color;
         for (float t = 0.0f; t < 1.0f; t += Time.deltaTime / 1.0f)
         {
-            Color newColor = levelTime.color;
-            newColor = Color.Lerp(color, finalColor, t);
-            levelTime.color = newColor;
+            levelTime.color = Color.Lerp(color, finalColor, t);
             yield return null;
         }
     }
@@ -1343,7 +1341,7 @@ public class BallController : MonoBehaviour
         // The used fractured ball is destroyed after a second, and a fresh inactive copy is built
         // from the backup made in Start.
         Destroy(brokenBall, 1);
-        brokenBall = Instantiate(brokenBallBackup, brokenBallBackup.transform.position, brokenBallBackup.transform.rotation) as GameObject;
+        brokenBall = Instantiate(brokenBallBackup, brokenBallBackup.transform.position, brokenBallBackup.transform.rotation);
         brokenBall.SetActive(false);
         SetFracturedBallMaterial();
 

@@ -126,7 +126,7 @@ public class MainMenuController :MonoBehaviour {
 		}
 		// Sensitivity is kept in 1..6 and maps to tiltPhrases index 0..5.
 		int sensIndex = SettingsData.sensitivity - 1;
-		tiltText.PhraseName = tiltPhrases [sensIndex];;
+		tiltText.PhraseName = tiltPhrases [sensIndex];
 
 		LeanLocalization.GetInstance().SetLanguage(SettingsData.languageName);
 		languageText.text = SettingsData.languageName.ToUpper ();

@@ -39,9 +39,9 @@ public class SaveController : MonoBehaviour
         
         Lean.LeanLocalization.GetInstance().SetLanguage(SettingsData.languageName);
 
-        audioMixer.SetFloat("MusicVol", (float)SettingsData.music);
-        audioMixer.SetFloat("SFXVol", (float)SettingsData.sound);
-        audioMixer.SetFloat("WorldVol", (float)SettingsData.sound);
+        audioMixer.SetFloat("MusicVol", SettingsData.music);
+        audioMixer.SetFloat("SFXVol", SettingsData.sound);
+        audioMixer.SetFloat("WorldVol", SettingsData.sound);
     }
 
     void Update()
@@ -92,8 +92,6 @@ public class SaveController : MonoBehaviour
             if(saveData.worlds[0].levels.Count > 0)
                 saveData.worlds[0].levels[0].unlocked = true;
         }
-
-        saveData.totalStars = saveData.worlds.Count * saveData.worlds[0].levels.Count * 3;
 
         saveData.totalStars = saveData.worlds.Count * saveData.worlds[0].levels.Count * 3;
 

@@ -155,8 +155,7 @@ public class TempControllerChanger : MonoBehaviour {
                 if(SaveController.saveController != null) {
                     ballController.GetComponent<Renderer>().material = SaveController.saveController.ballMaterials[SaveController.saveController.saveData.ballSelected];
                 } else {
-                    Material m_Material = Resources.Load("Default", typeof(Material)) as Material;
-                    ballController.GetComponent<Renderer>().material = m_Material;
+                    ballController.GetComponent<Renderer>().material = Resources.Load("Default", typeof(Material)) as Material;
                 }
                 break;
             case BallController.BallType.Armored:
@@ -164,8 +163,7 @@ public class TempControllerChanger : MonoBehaviour {
                 // The 1000x threshold makes the Armored ball practically unbreakable.
                 ballController.minDamageToBreak = initialStrength * 1000f;
                 ballController.ballSpeed = initialSpeed / 1.25f;
-                Material m_Material1 = Resources.Load("Armored", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material1;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Armored", typeof(Material)) as Material;
                 break;
             case BallController.BallType.Jumpy:
                 ballController.jumpEnabled = true;
@@ -174,15 +172,13 @@ public class TempControllerChanger : MonoBehaviour {
                 // Jumpy needs the collider's half height for its ground check before jumping is
                 // used.
                 ballController.distToGround = ballController.GetComponent<SphereCollider>().bounds.extents.y;
-                Material m_Material2 = Resources.Load("Jumpy", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material2;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Jumpy", typeof(Material)) as Material;
                 break;
             case BallController.BallType.Speedy:
                 ballController.jumpEnabled = false;
                 ballController.minDamageToBreak = initialStrength * 1.2f;
                 ballController.ballSpeed = initialSpeed * 1.25f;
-                Material m_Material3 = Resources.Load("Speedy", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material3;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Speedy", typeof(Material)) as Material;
                 break;
         }
         // Max velocity is recalculated after ballSpeed changes, and the skin is reapplied so the
@@ -201,21 +197,17 @@ public class TempControllerChanger : MonoBehaviour {
                 if(SaveController.saveController != null) {
                     ballController.GetComponent<Renderer>().material = SaveController.saveController.ballMaterials[SaveController.saveController.saveData.ballSelected];
                 } else {
-                    Material m_Material = Resources.Load("Default", typeof(Material)) as Material;
-                    ballController.GetComponent<Renderer>().material = m_Material;
+                    ballController.GetComponent<Renderer>().material = Resources.Load("Default", typeof(Material)) as Material;
                 }
                 break;
             case BallController.BallType.Armored:
-                Material m_Material1 = Resources.Load("Armored", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material1;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Armored", typeof(Material)) as Material;
                 break;
             case BallController.BallType.Jumpy:
-                Material m_Material2 = Resources.Load("Jumpy", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material2;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Jumpy", typeof(Material)) as Material;
                 break;
             case BallController.BallType.Speedy:
-                Material m_Material3 = Resources.Load("Speedy", typeof(Material)) as Material;
-                ballController.GetComponent<Renderer>().material = m_Material3;
+                ballController.GetComponent<Renderer>().material = Resources.Load("Speedy", typeof(Material)) as Material;
                 break;
         }
         ballController.SetFracturedBallMaterial();

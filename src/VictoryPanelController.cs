@@ -204,9 +204,7 @@ public class VictoryPanelController : MonoBehaviour {
         // Time-based lerp over `time` seconds. Because the loop stops before t reaches 1, the
         // final frame can sit just short of targetColor.
         for (float t = 0f; t < 1f; t += Time.deltaTime / time) {
-            Color newColor = image.color;
-            newColor = Color.Lerp(startColor, targetColor, t);
-            image.color = newColor;
+            image.color = Color.Lerp(startColor, targetColor, t);
             yield return null;
         }
     }
