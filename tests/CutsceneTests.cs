@@ -62,7 +62,7 @@ public class CutsceneTests : World {
 		Activate(parts.Select(p => p.transform.root.gameObject).Distinct().ToArray());
 	}
 
-	// ---- Job 25: intro cutscenes ----
+	// ---- Intro cutscenes ----
 
 	// The game intro on a level's ball: the intro camera, its panels (command view, control picker)
 	// and the mega door.
@@ -471,7 +471,7 @@ public class CutsceneTests : World {
 		Assert.Equal(20f * 0.02f, player.attachedRigidbody.velocity.x, 5);
 	}
 
-	// ---- Job 26: outro and endings ----
+	// ---- Outro and endings ----
 
 	OutroController Outro (Phase phase, int tunnels) {
 		OutroController o = Make("Outro " + phase).AddComponent<OutroController>();

@@ -6,7 +6,7 @@ using UnityStandardAssets.CrossPlatformInput;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-/// <summary>Jobs 14–16: the ball's controls, damage and checkpoints, pickups, the timer and the save at the end.</summary>
+/// <summary>The ball's controls, damage and checkpoints, pickups, the timer and the save at the end.</summary>
 public class LevelTests : World {
 	const string Controls = "Panels/Game/Controls/", Hud = "Panels/Game/HUD/";
 
@@ -22,7 +22,7 @@ public class LevelTests : World {
 
 	static Level Level1 (LevelScene s) { return s.save.saveData.worlds[0].levels[0]; }
 
-	// Job 14, buttons: a held arrow pushes the ball each physics step (7 × 1.5 × 0.02 = 0.21 m/s);
+	// Buttons: a held arrow pushes the ball each physics step (7 × 1.5 × 0.02 = 0.21 m/s);
 	// lifting the finger releases it through the touch failsafe.
 	[Fact]
 	public void HeldArrowButtonRollsTheBallUntilTheFingerLifts () {
@@ -126,7 +126,7 @@ public class LevelTests : World {
 		Assert.Equal(5f, s.body.velocity.y);
 	}
 
-	// Job 15: damage is the closing speed × 1.529; 8 m/s gives 12.2, over the 5 that breaks a
+	// Damage is the closing speed × 1.529; 8 m/s gives 12.2, over the 5 that breaks a
 	// Normal ball and the 10 that flashes grayscale.
 	[Fact]
 	public void HardHitBreaksTheBallAndTheDefeatPanelFollowsAfterOneAndAHalfSeconds () {
@@ -222,7 +222,7 @@ public class LevelTests : World {
 		Assert.NotSame(used, s.ball.brokenBall);
 	}
 
-	// Job 16: three gems, the puzzle piece and the star after 2 s of a 65 s level.
+	// Three gems, the puzzle piece and the star after 2 s of a 65 s level.
 	[Fact]
 	public void FinishingWithEveryPickupSavesThreeStarsTheBestTimeAndTheNextLevel () {
 		LevelScene s = LevelScene.Build();

@@ -15,7 +15,7 @@ public class MainMenuTests : MainMenuScene {
 		Step();
 	}
 
-	// Job 7: world and level choice
+	// World and level choice
 
 	[Fact]
 	public void WorldListShowsLocksAndStarsUntilUnlockAllAndReset () {
@@ -130,7 +130,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.True(Locked(At(levelsView, 1, 0, 1)));
 	}
 
-	// Job 8: ball and power choice
+	// Ball and power choice
 
 	[Fact]
 	public void ChosenBallAndPowerAreSaved () {
@@ -186,7 +186,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.Equal(1, PlayerPrefs.GetInt("UnlockAllBalls"));
 	}
 
-	// Job 9: settings screen
+	// Settings screen
 
 	[Fact]
 	public void SettingsChangesAreStoredBySaveSettings () {
@@ -293,7 +293,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.Equal(1, PlayerPrefs.GetInt("ShowTestControls"));
 	}
 
-	// Job 10: dialogs
+	// Dialogs
 
 	[Fact]
 	public void NegativeRatingMailsFeedbackAndTheRateDialogNeverReturns () {
@@ -354,7 +354,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.True(Application.HasQuit);
 	}
 
-	// Job 11: panels and demo mode
+	// Panels and demo mode
 
 	[Fact]
 	public void BackKeyReturnsFromAStackedPanelAndSavesSettingsAndBall () {
@@ -485,7 +485,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.Equal("Level 2-5", sceneLoaded);
 	}
 
-	// Job 12: gamepad navigation
+	// Gamepad navigation
 
 	[Fact]
 	public void KeyPressUsesTheControllerAndAClickDropsIt () {
@@ -533,7 +533,7 @@ public class MainMenuTests : MainMenuScene {
 		Assert.Equal(1f / 3 * 1.1f, bar.value, 4);
 	}
 
-	// Job 13: menu ball
+	// Menu ball
 
 	[Fact]
 	public void TouchOnTheMenuBallChirpsAndJumps () {

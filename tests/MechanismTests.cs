@@ -12,7 +12,7 @@ public class MechanismTests : MechanismScene {
 		}
 	}
 
-	// Job 19: a toggle button's Awake hands every mechanism its Transfer before their Start, so
+	// A toggle button's Awake hands every mechanism its Transfer before their Start, so
 	// none starts itself; each press flips them all, and a press within a second does nothing.
 	[Fact]
 	public void ToggleButtonSwitchesEveryMechanismOnAndOff () {
@@ -77,7 +77,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 20: unbuttoned hazards start themselves and run their cycles; the elevator fails the ball
+	// Unbuttoned hazards start themselves and run their cycles; the elevator fails the ball
 	// only on its way back, the spikes whenever they catch it.
 	[Fact]
 	public void MovingHazardsRunTheirCycles () {
@@ -161,7 +161,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 21 and its paths: an interval laser waits startDelay, shines onTime, rests offTime and
+	// An interval laser waits startDelay, shines onTime, rests offTime and
 	// shines again; its beam ends on the ball and fails it, unless the ball has finished.
 	[Fact]
 	public void IntervalLaserFailsTheBallInItsBeam () {
@@ -193,7 +193,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 21: a laser fence flickers on and off; touching it damages a real ball only while active.
+	// A laser fence flickers on and off; touching it damages a real ball only while active.
 	[Fact]
 	public void LaserFenceDamagesOnlyWhileActive () {
 		LevelScene s = LevelScene.Build();
@@ -229,7 +229,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 22: an accelerator boosts the ball along its prefab's forward after activationDelay and
+	// An accelerator boosts the ball along its prefab's forward after activationDelay and
 	// again while it stays; a ball that leaves before the delay gets no boost.
 	[Fact]
 	public void AcceleratorBoostsUnlessTheBallLeavesFirst () {
@@ -273,7 +273,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 22: a bouncer kicks the ball along its forward once per burst of contacts, a pipe pushes
+	// A bouncer kicks the ball along its forward once per burst of contacts, a pipe pushes
 	// it along its -right 0.2 s after contact, and a no-bounce zone takes the ball's material while
 	// the ball is inside.
 	[Fact]
@@ -307,7 +307,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 22 and its paths: a buttoned teleport pair whose far side links nowhere carries the ball
+	// A buttoned teleport pair whose far side links nowhere carries the ball
 	// once, stopped, then switches both sides off; a portal keeps the entry speed along the exit's
 	// forward. Each jump speeds the camera up for a second.
 	[Fact]
@@ -347,7 +347,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 23: the ball breaking into the cell plays its opening once, switches the fence off and the
+	// The ball breaking into the cell plays its opening once, switches the fence off and the
 	// AI tunnel on; the caged friend chirps and hops, and a fall to the floor puts it back.
 	[Fact]
 	public void PrisonOpensAndTheFriendHops () {
@@ -379,7 +379,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 23 and its path: the scanner lets the friend go only while the friend is in and the player
+	// The scanner lets the friend go only while the friend is in and the player
 	// is not; SaveGame stores the rescue, and the next visit opens the cell and the scanner at once.
 	// A scan left unsaved in another level does not count here.
 	[Fact]
@@ -428,7 +428,7 @@ public class MechanismTests : MechanismScene {
 		Clean();
 	}
 
-	// Job 24: the camera follows the ball at its starting offset and widens with the ball's speed;
+	// The camera follows the ball at its starting offset and widens with the ball's speed;
 	// the blob shadow sits above the ball facing down; the loading screen hides itself for good once
 	// its clip ends; SetRenderQueue orders the materials; QualityController switches effects by level.
 	[Fact]
@@ -483,7 +483,7 @@ public class MechanismTests : MechanismScene {
 		s.Hit(other, new Vector3(0, 0, -1));
 	}
 
-	// Job 24: a hard enough hit plays the sound MaterialImpactManager lists for the struck material,
+	// A hard enough hit plays the sound MaterialImpactManager lists for the struck material,
 	// or the ball's wallHit for an unlisted one; a soft one plays nothing.
 	[Fact]
 	public void HitSoundFollowsTheStruckMaterial () {

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 17–18: the victory panel after the star, and the pause menu with its scene routing.</summary>
+/// <summary>The victory panel after the star, and the pause menu with its scene routing.</summary>
 public class VictoryPauseTests : World {
 	const string Screens = "Panels/Game/Screens/", Pause = Screens + "PausePanel/", Victory = Screens + "VictoryPanel/Content/";
 
@@ -30,7 +30,7 @@ public class VictoryPauseTests : World {
 		Step();
 	}
 
-	// Job 17: the level, its time, the new best, the save's target and the earned time star.
+	// The level, its time, the new best, the save's target and the earned time star.
 	[Fact]
 	public void VictoryPanelShowsTheRunAndItsStars () {
 		LevelScene s = Finish(LevelScene.Build());
@@ -100,7 +100,7 @@ public class VictoryPauseTests : World {
 		Assert.True(SettingsData.cutScene);
 	}
 
-	// Job 18: the back key pauses once the start delay is over; time stops 0.8 s later while the world
+	// The back key pauses once the start delay is over; time stops 0.8 s later while the world
 	// sound fades out, and the back key resumes and fades it in.
 	[Fact]
 	public void BackKeyPausesAfterTheStartDelayAndResumes () {

@@ -25,7 +25,7 @@ public abstract class World : IDisposable {
 		foreach (var kv in statics) kv.Key.SetValue(null, kv.Value);
 	}
 
-	/// <summary>Fails the test when the game logged an exception: no job here means to throw.</summary>
+	/// <summary>Fails the test when the game logged an exception: no test here expects one.</summary>
 	public void Dispose () {
 		try { Directory.Delete(dataPath, true); } catch (IOException) { }
 		Assert.DoesNotContain(PlayerLoop.Log, l => l.StartsWith("Exception: "));
@@ -60,7 +60,7 @@ public abstract class World : IDisposable {
 		throw new ArgumentException("no field " + field + " on " + target.GetType());
 	}
 
-	/// <summary>A test control (job 30) on a Text, as a level started without a save holds it.</summary>
+	/// <summary>A test control on a Text, as a level started without a save holds it.</summary>
 	protected static TempControllerChanger Changer (TempControllerChanger.TempControlType kind) {
 		GameObject go = Make("Test " + kind);
 		go.AddComponent<UnityEngine.UI.Text>();
