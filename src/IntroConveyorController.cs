@@ -206,7 +206,7 @@ public class IntroConveyorController : MonoBehaviour
         {
             // Non-player bodies get their velocity overwritten each tick, scaled by frame time:
             // 0.1 * 2000 * 0.02 = 4 units/s.
-            float localForce2 = conveyorForce * 2000 * Time.deltaTime;
+            float localSpeed = conveyorForce * 2000 * Time.deltaTime;
             Rigidbody otherRB = other.attachedRigidbody;
 
             if (otherRB)
@@ -217,22 +217,22 @@ public class IntroConveyorController : MonoBehaviour
                     switch (direction)
                     {
                         case Direction.Direction1:
-                            other.attachedRigidbody.velocity = localForce2 * transform.right;
+                            other.attachedRigidbody.velocity = localSpeed * transform.right;
                             break;
                         case Direction.Direction2:
-                            other.attachedRigidbody.velocity = -localForce2 * transform.right;
+                            other.attachedRigidbody.velocity = -localSpeed * transform.right;
                             break;
                         case Direction.Direction3:
-                            other.attachedRigidbody.velocity = localForce2 * transform.forward;
+                            other.attachedRigidbody.velocity = localSpeed * transform.forward;
                             break;
                         case Direction.Direction4:
-                            other.attachedRigidbody.velocity = -localForce2 * transform.forward;
+                            other.attachedRigidbody.velocity = -localSpeed * transform.forward;
                             break;
                         case Direction.Direction5:
-                            other.attachedRigidbody.velocity = localForce2 * transform.up;
+                            other.attachedRigidbody.velocity = localSpeed * transform.up;
                             break;
                         case Direction.Direction6:
-                            other.attachedRigidbody.velocity = -localForce2 * transform.up;
+                            other.attachedRigidbody.velocity = -localSpeed * transform.up;
                             break;
                     }
                 }

@@ -488,14 +488,14 @@ public class MainMenuController :MonoBehaviour {
 		if (initialTimeText.Equals (string.Empty)) {
 			initialTimeText = levelSelectDialog.transform.GetChild (1).GetChild (1).GetChild (0).GetChild (1).GetComponent<Text> ().text;
 		}
-		string timeStr2 = string.Empty;
+		string targetTimeStr = string.Empty;
 		int timeInSeconds = SaveController.saveController.saveData.worlds [SettingsData.worldID].levels [SettingsData.levelID].timeInSeconds;
 		if (timeInSeconds % 60 < 10) {
-			timeStr2 = (timeInSeconds / 60).ToString () + ":0" + (timeInSeconds % 60).ToString ();
+			targetTimeStr = (timeInSeconds / 60).ToString () + ":0" + (timeInSeconds % 60).ToString ();
 		} else {
-			timeStr2 = (timeInSeconds / 60).ToString () + ":" + (timeInSeconds % 60).ToString ();
+			targetTimeStr = (timeInSeconds / 60).ToString () + ":" + (timeInSeconds % 60).ToString ();
 		}
-		levelSelectDialog.transform.GetChild (1).GetChild (1).GetChild (0).GetChild (1).GetComponent<Text> ().text = initialTimeText + " " + timeStr2;
+		levelSelectDialog.transform.GetChild (1).GetChild (1).GetChild (0).GetChild (1).GetComponent<Text> ().text = initialTimeText + " " + targetTimeStr;
 		if (SaveController.saveController.saveData.worlds [SettingsData.worldID].levels [SettingsData.levelID].timeReached) {
 			levelSelectDialog.transform.GetChild (1).GetChild (1).GetChild (0).GetChild (0).GetComponent<Image>().color = redColor;
 		} else {
