@@ -40,7 +40,7 @@ public class CameraController : MonoBehaviour
         ballR = ball.GetComponent<Rigidbody>();
     }
 	
-    // move camera after ball, its not really necessary in updte to be as fast as possible so Fixed Ipdate is used
+    // move camera after ball, it's not really necessary in Update to be as fast as possible so FixedUpdate is used
     void FixedUpdate () {
 
         if (ball != null && !ballController.finished)
